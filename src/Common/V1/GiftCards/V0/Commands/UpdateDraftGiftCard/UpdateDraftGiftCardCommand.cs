@@ -1,0 +1,9 @@
+using ProtoBuf;
+using Weltetor.Wildcat.Card.Communication.Common.V1.Models.V1;
+using Weltetor.Wildcat.Domain.Abstractions.Enums;
+
+namespace Weltetor.Wildcat.Card.Communication.Common.V1.GiftCards.V0.Commands.UpdateDraftGiftCard;
+
+[ProtoContract(ImplicitFields = ImplicitFields.AllPublic, SkipConstructor = true)]
+public record UpdateDraftGiftCardCommand(Guid OutletId, Guid DraftId, string GiftCardNumber, CardNumberTypes GiftCardNumberType,
+    MoneyModel Amount);
