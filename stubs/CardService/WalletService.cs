@@ -27,8 +27,10 @@ using Weltetor.Wildcat.Domain.Abstractions.Enums;
 /// </summary>
 class WalletService(IConfiguration config) : InMemoryService(config), IWalletService
 {
-    private readonly Dictionary<Guid, WalletModel> _wallets =
-        config.GetSection("Wallets").Get<List<WalletModel>>()?.ToDictionary(w => w.Id) ?? [];
+    private readonly Dictionary<Guid, WalletModel> _wallets = config.GetSection("Wallets").GetChildren().Select(w => new WalletModel(
+        w.GetValue<Guid>("Id"), w.GetValue<Guid>("TenantId"), w.GetValue<Guid>("OutletId"), w["Number"],
+        w.GetValue<WalletNumberTypes>("NumberType"), new MoneyModel(w.GetValue<decimal>("Balance")), w.GetValue<Guid?>("DiscountId"),
+        w.GetValue<bool>("IsPublished"), [])).ToDictionary(w => w.Id);
     private readonly Dictionary<Guid, List<CheckItemModel>> _checkWalletLines = new();
     private readonly HashSet<(Guid CheckId, Guid PaymentId)> _toppedUp = new();
     private readonly Dictionary<(Guid CheckId, Guid PaymentId), (Guid TenantId, WalletQrTypes Type, decimal Amount)> _qrCodes = new();
