@@ -1,6 +1,7 @@
 using Weltetor.Wildcat.Card.Communication.Client.Wallets;
 using Weltetor.Wildcat.Card.Communication.Common.V1.Models.V1;
 using Weltetor.Wildcat.Card.Communication.Common.V1.Models.V1.Checks.Sales;
+using Weltetor.Wildcat.Card.Communication.Common.V1.Wallets.V0.Commands.CreatePayment;
 using Weltetor.Wildcat.Card.Communication.Common.V1.Wallets.V0.Models;
 using Weltetor.Wildcat.Domain.Abstractions.Enums;
 using Weltetor.Wildcat.Domain.Abstractions.Exceptions;
@@ -41,9 +42,9 @@ public class WalletsClientTests(CardServiceFixture service)
         return id;
     }
 
-    private async Task<MoneyModel> Pay(Guid? walletId, decimal amount, Guid checkId, Guid paymentId) =>
-        (await _client.UseWalletAsync(OutletId, walletId, new MoneyModel(amount), Guid.NewGuid(), 9, WalletProviderTypes.Internal,
-            checkId, paymentId, _correlation, default)).Balance;
+    private Task<CreatePaymentWalletCommandResponse> Pay(Guid? walletId, decimal amount, Guid checkId, Guid paymentId) =>
+        _client.UseWalletAsync(OutletId, walletId, new MoneyModel(amount), Guid.NewGuid(), 9, WalletProviderTypes.Internal,
+            checkId, paymentId, _correlation, default);
 
     private async Task<WalletModel> Get(Guid id) => (await _client.GetWalletByIdAsync(TenantId, id, _correlation, default)).Wallet;
 
@@ -60,7 +61,8 @@ public class WalletsClientTests(CardServiceFixture service)
     public async Task A_draft_has_no_balance_and_is_found_by_id_and_by_its_changed_number()
     {
         var id = await CreateDraft(NewNumber());
-        Assert.Equal((0m, false), ((await Get(id)).Balance.Amount, (await Get(id)).IsPublished));
+        var draft = await Get(id);
+        Assert.Equal((0m, false), (draft.Balance.Amount, draft.IsPublished));
         var number = NewNumber();
 
         await _client.UpdateDraftWalletAsync(id, OutletId, number, WalletNumberTypes.Phone, _correlation, default);
@@ -119,8 +121,7 @@ public class WalletsClientTests(CardServiceFixture service)
     public async Task A_wallet_payment_lowers_the_balance_and_its_refund_raises_it()
     {
         var id = await Sell(40);
-        var payment = await _client.UseWalletAsync(OutletId, id, new MoneyModel(15), Guid.NewGuid(), 9, WalletProviderTypes.Internal,
-            Guid.NewGuid(), Guid.NewGuid(), _correlation, default);
+        var payment = await Pay(id, 15, Guid.NewGuid(), Guid.NewGuid());
         Assert.Equal(25, payment.Balance.Amount);
         Assert.True((await _client.ValidateWalletRefundAsync(TenantId, id, _correlation, default)).IsValid);
 

@@ -54,7 +54,8 @@ class GiftCardService(IConfiguration config) : InMemoryService(config), IGiftCar
             Check(!draft.IsPublished, "Only an unpublished gift card can be changed");
             Save(draft with
             {
-                Number = request.GiftCardNumber, NumberType = request.GiftCardNumberType, Amount = request.Amount, Balance = request.Amount
+                OutletId = request.OutletId, Number = request.GiftCardNumber, NumberType = request.GiftCardNumberType,
+                Amount = request.Amount, Balance = request.Amount
             });
         });
 
