@@ -28,7 +28,7 @@ class GiftCardService(IConfiguration config) : InMemoryService(config), IGiftCar
     private GiftCardModel CardOf(Guid tenantId, Guid giftCardId) =>
         Found(CardsOf(tenantId).FirstOrDefault(c => c.Id == giftCardId), "Gift card");
 
-    private void Save(GiftCardModel card)
+    private void SaveDraft(GiftCardModel card)
     {
         CheckNumber(card.Number, CardsOf(TenantOf(card.OutletId)).Where(c => c.Id != card.Id).Select(c => c.Number));
         Check(AmountOf(card.Amount) > 0, "The amount must be above zero");
@@ -43,7 +43,7 @@ class GiftCardService(IConfiguration config) : InMemoryService(config), IGiftCar
         {
             var card = new GiftCardModel(Guid.NewGuid(), request.OutletId, request.GiftCardNumber, request.GiftCardNumberType,
                 GiftCardProviderTypes.Internal, request.Amount, request.Amount, false, null, null);
-            Save(card);
+            SaveDraft(card);
             return new CreatedResponse(card.Id);
         }).AsTask();
 
@@ -52,7 +52,7 @@ class GiftCardService(IConfiguration config) : InMemoryService(config), IGiftCar
         {
             var draft = CardOf(TenantOf(request.OutletId), request.DraftId);
             Check(!draft.IsPublished, "Only an unpublished gift card can be changed");
-            Save(draft with
+            SaveDraft(draft with
             {
                 OutletId = request.OutletId, Number = request.GiftCardNumber, NumberType = request.GiftCardNumberType,
                 Amount = request.Amount, Balance = request.Amount
@@ -75,8 +75,9 @@ class GiftCardService(IConfiguration config) : InMemoryService(config), IGiftCar
             Check(card.IsPublished, "The gift card is not published");
             Check(_pins[card.Id] == request.CardPin, "The PIN is wrong");
             CheckPayment(request.Payment, card.Balance);
-            _cards[card.Id] = card with { Balance = new MoneyModel(card.Balance.Amount - request.Payment.Amount) };
-            return new CreatePaymentCommandResponse(_ledger.Pay(card.Id, request.Payment.Amount), _cards[card.Id].Balance);
+            var amount = AmountOf(request.Payment);
+            _cards[card.Id] = card with { Balance = Add(card.Balance, -amount) };
+            return new CreatePaymentCommandResponse(_ledger.Pay(card.Id, amount), _cards[card.Id].Balance);
         });
 
     public ValueTask<ValidateGiftCardRefundCommandResponse> ValidateGiftCardRefund(ValidateGiftCardRefundCommand request, CallContext context = default) =>
@@ -111,8 +112,9 @@ class GiftCardService(IConfiguration config) : InMemoryService(config), IGiftCar
         Locked(() =>
         {
             var card = CardOf(request.TenantId, request.GiftCardId);
-            var (transactionId, _) = _ledger.Refund(request.TransactionId, card.Id, AmountOf(request.RefundAmount));
-            _cards[card.Id] = card with { Balance = new MoneyModel(card.Balance.Amount + request.RefundAmount.Amount) };
+            var amount = AmountOf(request.RefundAmount);
+            var (transactionId, _) = _ledger.Refund(request.TransactionId, card.Id, amount);
+            _cards[card.Id] = card with { Balance = Add(card.Balance, amount) };
             return new RefundPaymentCommandResponse(transactionId, _cards[card.Id].Balance);
         });
 }

@@ -38,11 +38,11 @@ abstract class InMemoryService(IConfiguration config)
             new Metadata { { "applicationexception", JsonConvert.SerializeObject(error) } });
     }
 
-    protected static RpcException NotFound(string what) => Refuse(StatusCode.NotFound, $"{what} not found");
+    public static RpcException NotFound(string what) => Refuse(StatusCode.NotFound, $"{what} not found");
 
     protected static T Found<T>(T item, string what) => item ?? throw NotFound(what);
 
-    protected static void Check(bool kept, string rule)
+    public static void Check(bool kept, string rule)
     {
         if (!kept) throw Refuse(StatusCode.InvalidArgument, rule);
     }
@@ -57,6 +57,8 @@ abstract class InMemoryService(IConfiguration config)
         Check(AmountOf(payment) > 0 && AmountOf(payment) <= AmountOf(balance), "The payment must be above zero and not above the balance");
 
     protected static decimal AmountOf(MoneyModel money) => money?.Amount ?? 0;
+
+    protected static MoneyModel Add(MoneyModel balance, decimal amount) => new(AmountOf(balance) + amount);
 }
 
 /// <summary>
@@ -82,9 +84,8 @@ class Ledger
     public (string TransactionId, Guid? Owner) Refund(string transactionId, Guid? owner, decimal amount)
     {
         if (transactionId is null || !_payments.TryGetValue(transactionId, out var payment) || (owner.HasValue && payment.Owner != owner))
-            throw InMemoryService.Refuse(StatusCode.NotFound, "Transaction not found");
-        if (amount <= 0 || amount > payment.Left)
-            throw InMemoryService.Refuse(StatusCode.InvalidArgument, "The refund must be above zero and not above what is left of the payment");
+            throw InMemoryService.NotFound("Transaction");
+        InMemoryService.Check(amount > 0 && amount <= payment.Left, "The refund must be above zero and not above what is left of the payment");
 
         _payments[transactionId] = payment with { Left = payment.Left - amount };
         return (Guid.NewGuid().ToString(), payment.Owner);

@@ -118,7 +118,7 @@ class WalletService(IConfiguration config) : InMemoryService(config), IWalletSer
             var wallet = WalletOf(tenantId, walletId);
             Check(wallet.IsPublished, "The wallet is not published");
             CheckPayment(request.Payment, wallet.Balance);
-            wallet = Save(wallet with { Balance = new MoneyModel(wallet.Balance.Amount - amount) });
+            wallet = Save(wallet with { Balance = Add(wallet.Balance, -amount) });
             return new CreatePaymentWalletCommandResponse(_ledger.Pay(wallet.Id, amount), wallet.Balance);
         }).AsTask();
 
@@ -134,7 +134,7 @@ class WalletService(IConfiguration config) : InMemoryService(config), IWalletSer
 
             var wallet = _wallets[paidWalletId];
             return new RefundPaymentWalletCommandResponse(transactionId,
-                Save(wallet with { Balance = new MoneyModel(wallet.Balance.Amount + amount) }).Balance);
+                Save(wallet with { Balance = Add(wallet.Balance, amount) }).Balance);
         }).AsTask();
 
     public Task<ValidateWalletRefundCommandResponse> ValidateWalletRefundAsync(ValidateWalletRefundCommand request, CallContext context = default) =>
@@ -173,7 +173,7 @@ class WalletService(IConfiguration config) : InMemoryService(config), IWalletSer
             return new TopUpWalletCommandResponse(lines.Select(line =>
             {
                 var wallet = _wallets[line.WalletId.Value];
-                return Save(wallet with { Balance = new MoneyModel(wallet.Balance.Amount + AmountOf(line.Amount)) });
+                return Save(wallet with { Balance = Add(wallet.Balance, AmountOf(line.Amount)) });
             }).ToList());
         }).AsTask();
 
