@@ -81,6 +81,10 @@ public abstract class BaseClient : IDisposable
 
         var combinedCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(planCancellationTokenSource.Token, cancellationToken);
 
+        // Both sources hold a timer or a registration on the caller's token until they are
+        // disposed, which ExecuteWithErrorHandlingAsync does when the call ends.
+        _callTokenSources.Value?.AddRange([combinedCancellationTokenSource, planCancellationTokenSource]);
+
         var callOptions = new CallOptions(metadata, cancellationToken: combinedCancellationTokenSource.Token);
 
         return new CallContext(callOptions);
@@ -88,6 +92,8 @@ public abstract class BaseClient : IDisposable
 
     protected async Task<T> ExecuteWithErrorHandlingAsync<T>(Func<Task<T>> call)
     {
+        var callTokenSources = _callTokenSources.Value = new List<IDisposable>();
+
         try
         {
             return await call();
@@ -125,10 +131,16 @@ public abstract class BaseClient : IDisposable
             _logger.Error(ex, "Error executing call");
             throw;
         }
+        finally
+        {
+            callTokenSources.ForEach(tokenSource => tokenSource.Dispose());
+        }
     }
 
     protected async Task ExecuteWithErrorHandlingAsync(Func<Task> call)
     {
+        var callTokenSources = _callTokenSources.Value = new List<IDisposable>();
+
         try
         {
             await call();
@@ -161,6 +173,10 @@ public abstract class BaseClient : IDisposable
             _logger.Error(ex, "Error executing call");
             throw;
         }
+        finally
+        {
+            callTokenSources.ForEach(tokenSource => tokenSource.Dispose());
+        }
     }
 
     #endregion
@@ -181,6 +197,9 @@ public abstract class BaseClient : IDisposable
 
     private readonly ClientOptions _options;
     private readonly ILogger _logger;
+
+    // The token sources that GetCallContext makes while ExecuteWithErrorHandlingAsync runs a call.
+    private static readonly AsyncLocal<List<IDisposable>> _callTokenSources = new();
 
     #endregion
 

@@ -16,6 +16,14 @@ public class BaseClientTests(CardServiceFixture service)
         public Metadata Headers(Guid? correlationId) =>
             GetCallContext(new FixedCorrelationId(correlationId), TimeSpan.FromSeconds(1), default).CallOptions.Headers;
 
+        public async Task<CancellationToken> TokenOfCall(CancellationToken callerToken)
+        {
+            var token = default(CancellationToken);
+            await ExecuteWithErrorHandlingAsync(() =>
+                Task.FromResult(token = GetCallContext(new FixedCorrelationId(null), TimeSpan.FromSeconds(1), callerToken).CancellationToken));
+            return token;
+        }
+
         public Task Run(Exception error) => ExecuteWithErrorHandlingAsync(() => throw error);
 
         public Task<int> RunWithResponse(Exception error) => ExecuteWithErrorHandlingAsync<int>(() => throw error);
@@ -77,6 +85,18 @@ public class BaseClientTests(CardServiceFixture service)
             Assert.Same(failure, await Assert.ThrowsAsync<InvalidOperationException>(() => run(failure)));
 
         Assert.Equal(2, events.Count(e => e.Level == LogEventLevel.Error && e.Exception == failure));
+    }
+
+    [Fact]
+    public async Task A_finished_call_lets_go_of_the_caller_token()
+    {
+        using var probe = new Probe(service, Logger);
+        using var caller = new CancellationTokenSource();
+
+        var token = await probe.TokenOfCall(caller.Token);
+        caller.Cancel();
+
+        Assert.False(token.IsCancellationRequested);
     }
 
     [Fact]
