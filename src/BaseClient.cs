@@ -76,14 +76,14 @@ public abstract class BaseClient : IDisposable
 
         // The call is cancelled when the timeout elapses or the caller's token fires, whichever
         // comes first. CancelAfter rejects negative spans other than -1 ms.
-        var planCancellationTokenSource = new CancellationTokenSource();
-        planCancellationTokenSource.CancelAfter(timeout);
+        var timeoutCancellationTokenSource = new CancellationTokenSource();
+        timeoutCancellationTokenSource.CancelAfter(timeout);
 
-        var combinedCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(planCancellationTokenSource.Token, cancellationToken);
+        var combinedCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(timeoutCancellationTokenSource.Token, cancellationToken);
 
         // Both sources hold a timer or a registration on the caller's token until they are
         // disposed, which ExecuteWithErrorHandlingAsync does when the call ends.
-        _callTokenSources.Value?.AddRange([combinedCancellationTokenSource, planCancellationTokenSource]);
+        _callTokenSources.Value?.AddRange([combinedCancellationTokenSource, timeoutCancellationTokenSource]);
 
         var callOptions = new CallOptions(metadata, cancellationToken: combinedCancellationTokenSource.Token);
 
