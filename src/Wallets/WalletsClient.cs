@@ -38,7 +38,7 @@ public class WalletsClient : BaseClient, IWalletsClient
         // Read once here, so every call made by this instance uses the same per-call timeout in
         // seconds, e.g. a TimeOut of 30 gives 30 seconds. TimeSpan.FromSeconds throws if the value
         // is out of TimeSpan's range.
-        _timeout = TimeSpan.FromSeconds(options.Value.TimeOut);;
+        _timeout = TimeSpan.FromSeconds(options.Value.TimeOut);
     }
 
     public async Task<ListTenantWalletsQueryResponse> GetWalletsAsync(Guid tenantId, IXCorrelationIdProvider correlationIdProvider, CancellationToken cancellationToken)
